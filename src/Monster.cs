@@ -62,7 +62,7 @@ public class Monster : Character {
 						}
 						break;
 					default:
-						StatusEffect.On(effectList[rate][0], target);
+						StatusEffect.On(effectList[rate][0], target as Character);
 						break;
 				}
 			}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pelvato.Control;
+using Pelvato;
 
 public class SceneMAIN : Pelvato.Scene
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HutongGames.PlayMaker;
 
 /// <summary>
 /// Empty abstract base that adds nothing beyond MonoBehaviour.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HutongGames.PlayMaker;
 
 
 public abstract class Tween<T> : Tween

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using HutongGames.PlayMaker;
 using System.Collections.Generic;
 
 namespace Pelvato

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using HutongGames.PlayMaker;
+using Anchor = UnityEngine.TextAnchor;
 
 namespace Pelvato{
 /// <summary>
