@@ -1,11 +1,53 @@
 using UnityEngine;
-using System;
+using SimpleJSON;
 using Pelvato;
 
 /// <summary>
-/// The ranking of finished runs, best first.
+/// The ranking of finished runs, best first, kept in its own file.
 /// </summary>
 public class RankList : Control
 {
-	public static bool bShow { get { throw new NotImplementedException("issue 4"); } set { throw new NotImplementedException("issue 4"); } }
+	const string RANK_FILE = "dx_ranking";
+	static RankList _instance = null;
+
+	public static bool bShow {
+		get { return _instance != null; }
+		set {
+			if (value) {
+				if (_instance == null) _instance = Obj.Load<RankList>("Prefabs/UI/ranking");
+			} else if (_instance != null) {
+				Destroy(_instance.gameObject);
+				_instance = null;
+			}
+		}
+	}
+
+	public static JSONNode Load()
+	{
+		return FileIO.Exist(RANK_FILE) ? JSONNode.LoadFromFile(FileIO.PathOf(RANK_FILE)) : new JSONArray();
+	}
+
+	public override void OnStart()
+	{
+		Text t = GetChild<Text>("Text");
+		JSONNode list = Load();
+		t.text = list.Count == 0 ? Res.GetString("norank") : string.Empty;
+		int i = 0;
+		foreach (JSONNode run in list.Childs)
+			t.text += string.Format(Res.GetString("rank"), ++i, Res.GetString(run["class"]), run["level"].AsInt, run["floor"].AsInt, run["turn"].AsInt, (string)run["dead"]) + "\n";
+	}
+
+	/// <summary>
+	/// Input in the top 16 units is left to the buttons there.
+	/// </summary>
+	public override bool IsBound(float _x, float _y)
+	{
+		return _y <= g.hh - 16;
+	}
+
+	public override bool OnKeyPress(KeyCode keycode)
+	{
+		if (keycode == KeyCode.Escape) bShow = false;
+		return true;
+	}
 }

@@ -11,7 +11,10 @@ public class Spell : Item
 	public string text = string.Empty;
 
 	public static Spell Make(int idx) { throw new NotImplementedException("issue 8"); }
-	public static string GetSchoolName(int school) { throw new NotImplementedException("issue 8"); }
+	public static string GetSchoolName(int school)
+	{
+		return Res.GetString("school" + school);
+	}
 	public float AddWil(float value) { throw new NotImplementedException("issue 8"); }
 	public float AddInt(float value) { throw new NotImplementedException("issue 8"); }
 }
