@@ -283,7 +283,7 @@ public class ItemInfo : Obj
 
 	void Update()
 	{
-		SetPos ();
+		if (item != null) SetPos ();
 	}
 
 

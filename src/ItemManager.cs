@@ -1,9 +1,10 @@
 using UnityEngine;
-using System;
 using Pelvato;
 
 /// <summary>
-/// Joins the item panels: the inventory, the equipment and the item info.
+/// Joins the item panels: the inventory, the equipment and the item info. A tap on an item
+/// keeps its info shown, so that Use, Learn and the trash act on it; a drag or a quick-bar touch
+/// hides it again on release.
 /// </summary>
 public class ItemManager : Obj
 {
@@ -18,8 +19,40 @@ public class ItemManager : Obj
 	public Inventory inventory;
 	public Equipment equipment;
 	public ItemInfo itemInfo;
+	bool bQuickInfo = false;
 
-	public void ShowInfo(Item item, bool bQuick = false, int price = 0) { throw new NotImplementedException("issue 7"); }
-	public void HideInfo() { throw new NotImplementedException("issue 7"); }
-	public void ChangeItemState() { throw new NotImplementedException("issue 7"); }
+	public void ShowInfo(Item item, bool bQuick = false, int price = 0)
+	{
+		if (item == null) return;
+		bQuickInfo = bQuick;
+		itemInfo.SetItem(item, bQuick, price);
+		ChangeItemState();
+	}
+
+	public void HideInfo()
+	{
+		if (bQuickInfo || scene.currentEvent == null || !scene.currentEvent.bClickable) itemInfo.bHide = true;
+		ChangeItemState();
+	}
+
+	/// <summary>
+	/// Brings the quick-bar counts and E marks, the info texts and the Use and Learn buttons up to
+	/// date with the items.
+	/// </summary>
+	public void ChangeItemState()
+	{
+		Quickbar bar = FindObjectOfType<Quickbar>();
+		if (bar != null)
+			foreach (QuickSlot q in bar.quickSlot)
+				if (q != null) {
+					q.SetStackNumber();
+					q.CheckEquip();
+				}
+		if (itemInfo.item == null) itemInfo.bHide = true;
+		Item shown = itemInfo.bHide ? null : itemInfo.item;
+		inventory.SetInfoText();
+		equipment.SetInfoText();
+		inventory.btnUse.bHide = !(shown is Potion || shown is Scroll);
+		inventory.learnBtn.bHide = !(shown is Scroll);
+	}
 }

@@ -1,10 +1,10 @@
 using UnityEngine;
-using System;
 using Pelvato;
 
 /// <summary>
-/// Takes a tap on the 3D view: walks the hero to a floor point, targets a unit, or casts the
-/// spell selected in the quick bar.
+/// Takes a tap on the 3D view. With a spell selected, the tapped unit (or the hero) receives it;
+/// otherwise a shown unit or breakable block becomes the hero's target, and a tap on the floor
+/// walks the hero there.
 /// </summary>
 public class PlayerController : Control
 {
@@ -18,5 +18,32 @@ public class PlayerController : Control
 
 	public QuickSlot selectSlot = null;
 
-	public override void OnClick() { throw new NotImplementedException("issue 5"); }
+	public override bool IsBound(float _x, float _y)
+	{
+		return !Stage.a.bHide;
+	}
+
+	public override void OnClick()
+	{
+		Player p = Player.a;
+		if (p.bDie) return;
+		Camera view = GameObject.Find("Player/Camera").GetComponent<Camera>();
+		Vector3 pixel = new Vector3((inputevent.x / g.hw + 1) / 2 * Screen.width, (inputevent.y / g.hh + 1) / 2 * Screen.height, 0);
+		RaycastHit hit;
+		if (!Physics.Raycast(view.ScreenPointToRay(pixel), out hit)) return;
+		Unit unit = hit.collider.GetComponent<Unit>();
+		if (p.currentSpell != null) {
+			if (unit as Character && (unit == p || unit.bTargetable)) {
+				p.Cast(p.currentSpell, unit);
+				if (selectSlot != null) selectSlot.Deselect();
+				selectSlot = null;
+			}
+			return;
+		}
+		if (unit != null && unit != p && unit.bTargetable) {
+			p.target = unit;
+			return;
+		}
+		p.SetDestination(hit.point);
+	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 using SimpleJSON;
 using Pelvato;
 
@@ -25,6 +26,27 @@ public class RankList : Control
 	public static JSONNode Load()
 	{
 		return FileIO.Exist(RANK_FILE) ? JSONNode.LoadFromFile(FileIO.PathOf(RANK_FILE)) : new JSONArray();
+	}
+
+	/// <summary>
+	/// Adds a finished run: the deeper floor, then the higher level, then the fewer turns first;
+	/// the best ten are kept.
+	/// </summary>
+	public static void Add(string className, int level, int floor, int turn, string deadType)
+	{
+		List<JSONNode> runs = new List<JSONNode>(Load().Childs);
+		JSONNode run = new JSONClass();
+		run["class"] = className;
+		run["level"] = level;
+		run["floor"] = floor;
+		run["turn"] = turn;
+		run["dead"] = deadType;
+		runs.Add(run);
+		runs.Sort((x, y) => x["floor"].AsInt != y["floor"].AsInt ? y["floor"].AsInt - x["floor"].AsInt
+			: x["level"].AsInt != y["level"].AsInt ? y["level"].AsInt - x["level"].AsInt : x["turn"].AsInt - y["turn"].AsInt);
+		JSONNode list = new JSONArray();
+		for (int i = 0; i < runs.Count && i < 10; i++) list.Add(runs[i]);
+		list.SaveToFile(FileIO.PathOf(RANK_FILE));
 	}
 
 	public override void OnStart()

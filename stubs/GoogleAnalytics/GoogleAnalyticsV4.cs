@@ -16,4 +16,9 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 	{
 		Console.Error.WriteLine("GoogleAnalyticsV4: session started, version " + bundleVersion);
 	}
+
+	public void LogEvent(string category, string action, string label, long value)
+	{
+		Console.Error.WriteLine("GoogleAnalyticsV4: event " + category + "/" + action + "/" + label + "/" + value);
+	}
 }

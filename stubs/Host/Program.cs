@@ -102,7 +102,7 @@ public static class Host
 	static void World(TextWriter o)
 	{
 		if (Stage.a == null) return;
-		foreach (Unit u in Obj.FindObjectsOfType<Unit>().Where(u => u == Player.a || u.bShowing)) {
+		foreach (Unit u in Obj.FindObjectsOfType<Unit>().Where(u => u == Player.a || (u.bShowing && !(u is Block && (((Block)u).type == Block.Type.FLOOR || ((Block)u).type == Block.Type.WALL))))) {
 			Vector3 ui = Stage.a.GetUIPosition(u.position);
 			Character c = u as Character;
 			string what = u is Block ? "block " + ((Block)u).type : u.GetType().Name.ToLower() + " " + (u is Monster ? ((Monster)u).name : u.name);

@@ -26,7 +26,7 @@ namespace UnityEngine
 		}
 		public static void QueueKey(KeyCode key) { nextKey = key; }
 
-		/// <summary>Runs frames: input, Start and Update, physics, animation, invokes, destroys, then a level load.</summary>
+		/// <summary>Runs frames: input, Start of the new behaviours, then Update, physics, animation, invokes, destroys, then a level load.</summary>
 		public static void Step(int frames = 1)
 		{
 			for (int f = 0; f < frames && !quit; f++) {
@@ -38,11 +38,11 @@ namespace UnityEngine
 				Time.frameCount++;
 				Time.time += Time.deltaTime;
 
-				foreach (Component c in Scripts()) {
-					if (c.destroyed || !((Behaviour)c).enabled || !c.gameObject.activeInHierarchy) continue;
-					if (!c.started) { c.started = true; Call(c, "Start", null); }
-					if (!c.destroyed) Call(c, "Update", null);
-				}
+				List<Component> scripts = Scripts();
+				foreach (Component c in scripts)
+					if (!c.started && Running(c)) { c.started = true; Call(c, "Start", null); }
+				foreach (Component c in scripts)
+					if (c.started && Running(c)) Call(c, "Update", null);
 				Physics.Step();
 				foreach (Animator a in All<Animator>()) a.Step();
 				foreach (Invocation i in invokes.ToArray())
@@ -59,9 +59,13 @@ namespace UnityEngine
 			}
 		}
 
-		internal static IEnumerable<Component> Scripts()
+		static List<Component> Scripts()
 		{
 			return All<MonoBehaviour>().Cast<Component>().ToList();
+		}
+		static bool Running(Component c)
+		{
+			return !c.destroyed && ((Behaviour)c).enabled && c.gameObject.activeInHierarchy;
 		}
 		internal static List<T> All<T>()
 		{
