@@ -92,7 +92,7 @@ public class Stage : Obj
 		int px = Mathf.RoundToInt(pos.x), pz = Mathf.RoundToInt(pos.z);
 		if (px < 0 || pz < 0 || px >= XSIZE || pz >= YSIZE || (tileset[px, pz] & SEEN) != 0) return;
 		tileset[px, pz] |= SEEN;
-		if (map != null) map.SetSeenTile(px, pz);
+		if (map != null && bLoadingDone) map.SetSeenTile(px, pz);
 	}
 
 	public bool GetSeenTile(Vector3 pos)
@@ -327,9 +327,9 @@ public class Stage : Obj
 			}
 		Player.a.position = start;
 		Player.a.Follow();
+		UpdateSight();
 		if (map != null) map.MapInit();
 		bLoadingDone = true;
-		UpdateSight();
 	}
 
 	bool NearWay(int x, int z)

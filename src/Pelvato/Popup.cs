@@ -55,7 +55,8 @@ public class SimplePopup : Control
 namespace Pelvato
 {
 	/// <summary>
-	/// The small panel an effect icon opens: the effect's name and the seconds it has left.
+	/// The small panel an effect icon opens: the effect's name and the seconds it has left, unless
+	/// it lasts as long as its cause (a duration of 1000 seconds or more).
 	/// </summary>
 	public class StatusInfo : Obj
 	{
@@ -85,7 +86,8 @@ namespace Pelvato
 				Remove();
 				return;
 			}
-			text.text = Res.GetString(effect.GetType().ToString()) + " " + Mathf.Max(effect.GetLeft(), 0) + "s";
+			int left = effect.GetLeft();
+			text.text = Res.GetString(effect.GetType().ToString()) + (left < 999 ? " " + Mathf.Max(left, 0) + "s" : string.Empty);
 		}
 	}
 

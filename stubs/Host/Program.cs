@@ -55,10 +55,11 @@ public static class Host
 			Engine.QueueTouch(Pixel(n[0], n[1]), TouchPhase.Ended);
 			break;
 		case "drag":
+			int steps = n.Length > 4 ? (int)n[4] : 10;
 			Engine.QueueTouch(Pixel(n[0], n[1]), TouchPhase.Began);
-			for (int i = 1; i <= 10; i++) {
+			for (int i = 1; i <= steps; i++) {
 				Engine.Step();
-				Engine.QueueTouch(Pixel(n[0] + (n[2] - n[0]) * i / 10, n[1] + (n[3] - n[1]) * i / 10), TouchPhase.Moved);
+				Engine.QueueTouch(Pixel(n[0] + (n[2] - n[0]) * i / steps, n[1] + (n[3] - n[1]) * i / steps), TouchPhase.Moved);
 			}
 			Engine.Step();
 			Engine.QueueTouch(Pixel(n[2], n[3]), TouchPhase.Ended);

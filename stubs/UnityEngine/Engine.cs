@@ -18,8 +18,10 @@ namespace UnityEngine
 		public static List<Exception> errors = new List<Exception>();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static List<Touch> nextTouches = new List<Touch>();
+		static List<Touch> held = new List<Touch>();
 		static KeyCode? nextKey;
 
+		/// <summary>A touch for the next frame; a touch that has begun stays, stationary, until it ends.</summary>
 		public static void QueueTouch(Vector2 pixel, TouchPhase phase)
 		{
 			nextTouches.Add(new Touch { position = pixel, phase = phase, fingerId = nextTouches.Count });
@@ -30,8 +32,12 @@ namespace UnityEngine
 		public static void Step(int frames = 1)
 		{
 			for (int f = 0; f < frames && !quit; f++) {
+				foreach (Touch t in held)
+					if (!nextTouches.Exists(n => n.fingerId == t.fingerId))
+						nextTouches.Add(new Touch { position = t.position, phase = TouchPhase.Stationary, fingerId = t.fingerId });
 				Input.touches = nextTouches.ToArray();
-				nextTouches.Clear();
+				held = nextTouches.FindAll(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
+				nextTouches = new List<Touch>();
 				Input.anyKeyDown = nextKey != null;
 				Event.current = nextKey == null ? null : new Event { isKey = true, keyCode = nextKey.Value };
 				nextKey = null;
