@@ -28,6 +28,7 @@ static class Play
 	public static void Fresh()
 	{
 		if (Directory.Exists(Dir)) Directory.Delete(Dir, true);
+		Stage.bMaxStage = false;
 		typeof(Player).GetField("gameSetup", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		typeof(Res).GetField("_lang", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
 	}
@@ -37,8 +38,9 @@ static class Play
 	{
 		Fresh();
 		UnityEngine.Random.InitState(seed);
+		SceneTITLE.bFirstShow = false;
 		Start("Title");
-		Run("wait 150", "tap 0 10", "tap -136 17", "tap 123 -69", "wait 10");
+		Run("wait 70", "tap 0 10", "tap -136 17", "tap 123 -69", "wait 10");
 		return Player.a;
 	}
 
@@ -52,7 +54,13 @@ static class Play
 	public static string Run(params string[] lines)
 	{
 		StringWriter o = new StringWriter();
-		foreach (string l in lines) Host.Run(l, o);
+		TextWriter console = Console.Out;
+		Console.SetOut(o);
+		try {
+			foreach (string l in lines) Host.Run(l, o);
+		} finally {
+			Console.SetOut(console);
+		}
 		Check();
 		return o.ToString();
 	}
