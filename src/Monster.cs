@@ -243,7 +243,7 @@ public class Monster : Character {
 		Player.a.slainMonsterNum++;
 
 		// achievement
-		Player.SetGameSetup("race"+racetype, Player.GetGameSetup("race"+racetype).AsInt);
+		Player.SetGameSetup("race"+racetype, Player.GetGameSetup("race"+racetype).AsInt + 1);
 		if (racetype == 1) {
 			GameCenter.a.AddAchievementProgress("goblinslayer", 1.0f);
 			if (index == 3) {

@@ -221,7 +221,6 @@ public class Player : Character
 				DoAttack(1f / attackSpeed);
 			} else pathfind.SetDestination(target.position, size);
 		}
-		if (xp >= maxxp) Levelup.Make();
 		Follow();
 	}
 

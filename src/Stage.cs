@@ -223,6 +223,7 @@ public class Stage : Obj
 			p.fp = Mathf.Max(p.fp - turns * FOOD_PER_TURN, 0);
 			if (p.fp <= 0 && p.GetComponent<Starve>() == null) StatusEffect.On("Starve", p);
 		}
+		if (p.xp >= p.maxxp && !p.bDie) Levelup.Make();
 		if (sightFrame-- <= 0) {
 			sightFrame = 10;
 			UpdateSight();
