@@ -36,8 +36,9 @@ public class ItemManager : Obj
 	}
 
 	/// <summary>
-	/// Brings the quick-bar counts and E marks, the info texts and the Use and Learn buttons up to
-	/// date with the items.
+	/// Brings the quick-bar counts and E marks and the equipment's texts up to date with the items,
+	/// and shows the Use and Learn buttons as the item last pressed allows. It runs while an item moves between slots, so it leaves the
+	/// inventory's weight to Player.SetInfo.
 	/// </summary>
 	public void ChangeItemState()
 	{
@@ -48,11 +49,10 @@ public class ItemManager : Obj
 					q.SetStackNumber();
 					q.CheckEquip();
 				}
-		if (itemInfo.item == null) itemInfo.bHide = true;
-		Item shown = itemInfo.bHide ? null : itemInfo.item;
-		inventory.SetInfoText();
+		Item last = itemInfo.item;
+		if (last == null) itemInfo.bHide = true;
 		equipment.SetInfoText();
-		inventory.btnUse.bHide = !(shown is Potion || shown is Scroll);
-		inventory.learnBtn.bHide = !(shown is Scroll);
+		inventory.btnUse.bHide = !(last is Potion || last is Scroll);
+		inventory.learnBtn.bHide = !(last is Scroll);
 	}
 }
