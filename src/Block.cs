@@ -149,7 +149,7 @@ public class Block : Unit {
 			Stage.a.AddItem(Stage.a.GetUIPosition(transform.position),1,0f,-1);
 			++Player.a.brokeBoxNum;
 		} else if(this.type == Type.SPECIAL) {
-			if(Util.Rate(70f)) {
+			if(Util.Rate(0.7f)) {
 				Stage.a.AddItem(Stage.a.GetUIPosition(transform.position),2,1f,-1);
 			} else {
 				Stage.a.AddItem(Stage.a.GetUIPosition(transform.position),13,1f,-1);
