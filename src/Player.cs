@@ -230,8 +230,8 @@ public class Player : Character
 	public void Follow()
 	{
 		Transform cam = transform.Find("Camera");
-		cam.rotation = Quaternion.Euler(60, 0, 0);
-		cam.position = position + new Vector3(0, 7, -4);
+		cam.rotation = Quaternion.Euler(70, 0, 0);
+		cam.position = position + new Vector3(0, 8, -3);
 	}
 
 	public void Speak(string str)

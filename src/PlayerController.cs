@@ -3,8 +3,8 @@ using Pelvato;
 
 /// <summary>
 /// Takes a tap on the 3D view. With a spell selected, the tapped unit (or the hero) receives it;
-/// otherwise a shown unit or breakable block becomes the hero's target, and a tap on the floor
-/// walks the hero there.
+/// otherwise the tap passes through the hero: a shown unit or breakable block becomes the hero's
+/// target, and a tap on the floor walks the hero there.
 /// </summary>
 public class PlayerController : Control
 {
@@ -29,8 +29,9 @@ public class PlayerController : Control
 		if (p.bDie) return;
 		Camera view = GameObject.Find("Player/Camera").GetComponent<Camera>();
 		Vector3 pixel = new Vector3((inputevent.x / g.hw + 1) / 2 * Screen.width, (inputevent.y / g.hh + 1) / 2 * Screen.height, 0);
-		RaycastHit hit;
-		if (!Physics.Raycast(view.ScreenPointToRay(pixel), out hit)) return;
+		Ray ray = view.ScreenPointToRay(pixel);
+		RaycastHit hit = System.Array.Find(Physics.RaycastAll(ray.origin, ray.direction), h => p.currentSpell != null || h.collider.gameObject != p.gameObject);
+		if (hit.collider == null) return;
 		Unit unit = hit.collider.GetComponent<Unit>();
 		if (p.currentSpell != null) {
 			if (unit as Character && (unit == p || unit.bTargetable)) {

@@ -110,19 +110,25 @@ public class Stage : Obj
 	}
 
 	/// <summary>
-	/// Moves the point to the centre of the nearest walkable tile when it is not on one.
+	/// Moves the point to the centre of the walkable tile nearest to it when it is not on one.
 	/// </summary>
 	public void GetNearestWay(ref Vector3 pos)
 	{
 		int px = Mathf.RoundToInt(pos.x), pz = Mathf.RoundToInt(pos.z);
 		if (GetTile(px, pz) != 0) return;
-		for (int r = 1; r < XSIZE; r++)
+		Vector3 p = pos;
+		for (int r = 1; r < XSIZE; r++) {
+			float best = float.MaxValue;
 			for (int dx = -r; dx <= r; dx++)
-				for (int dz = -r; dz <= r; dz++)
-					if (Mathf.Max(Mathf.Abs(dx), Mathf.Abs(dz)) == r && GetTile(px + dx, pz + dz) != 0) {
-						pos = new Vector3(px + dx, pos.y, pz + dz);
-						return;
+				for (int dz = -r; dz <= r; dz++) {
+					Vector3 t = new Vector3(px + dx, p.y, pz + dz);
+					if (GetTile(px + dx, pz + dz) != 0 && Vector3.Distance(t, p) < best) {
+						best = Vector3.Distance(t, p);
+						pos = t;
 					}
+				}
+			if (best < float.MaxValue) return;
+		}
 	}
 
 	/// <summary>
