@@ -338,12 +338,11 @@ public class Player : Character
 	/// </summary>
 	public bool Cast(Spell spell, Unit on)
 	{
-		int cost = spell is Scroll ? Mathf.CeilToInt(spell.mana * 0.5f) : spell.mana;
-		if (mp < cost) {
+		if (mp < spell.cost) {
 			Speak(Res.GetString("nomana"));
 			return false;
 		}
-		mp -= cost;
+		mp -= spell.cost;
 		spell.Cast(this, spell.bSelf ? this : on);
 		if (spell is Scroll) {
 			CastScroll((Scroll)spell);

@@ -71,6 +71,11 @@ public class Spell : Item
 		return Res.GetString("school" + school);
 	}
 
+	/// <summary>
+	/// The mana a cast spends: half, rounded up, for a scroll.
+	/// </summary>
+	public int cost { get { return this is Scroll ? Mathf.CeilToInt(mana * 0.5f) : mana; } }
+
 	public float AddWil(float value)
 	{
 		return Mathf.Round(value * (1 + Player.a.willpower / 20f) * 10) / 10;
@@ -86,7 +91,6 @@ public class Spell : Item
 	/// </summary>
 	public override bool Use()
 	{
-		int cost = this is Scroll ? Mathf.CeilToInt(mana * 0.5f) : mana;
 		if (Player.a.mp < cost) {
 			Player.a.Speak(Res.GetString("nomana"));
 			return false;
