@@ -81,16 +81,20 @@ public class Stage : Obj
 		return GetTile(Mathf.RoundToInt(pos.x), Mathf.RoundToInt(pos.z));
 	}
 
+	bool Inside(int px, int pz)
+	{
+		return px >= 0 && pz >= 0 && px < XSIZE && pz < YSIZE;
+	}
+
 	public int GetTile(int px, int pz)
 	{
-		if (px < 0 || pz < 0 || px >= XSIZE || pz >= YSIZE) return 0;
-		return tileset[px, pz] & 15;
+		return Inside(px, pz) ? tileset[px, pz] & 15 : 0;
 	}
 
 	public void SetSeenTile(Vector3 pos)
 	{
 		int px = Mathf.RoundToInt(pos.x), pz = Mathf.RoundToInt(pos.z);
-		if (px < 0 || pz < 0 || px >= XSIZE || pz >= YSIZE || (tileset[px, pz] & SEEN) != 0) return;
+		if (!Inside(px, pz) || (tileset[px, pz] & SEEN) != 0) return;
 		tileset[px, pz] |= SEEN;
 		if (map != null && bLoadingDone) map.SetSeenTile(px, pz);
 	}
@@ -98,7 +102,7 @@ public class Stage : Obj
 	public bool GetSeenTile(Vector3 pos)
 	{
 		int px = Mathf.RoundToInt(pos.x), pz = Mathf.RoundToInt(pos.z);
-		return px >= 0 && pz >= 0 && px < XSIZE && pz < YSIZE && (tileset[px, pz] & SEEN) != 0;
+		return Inside(px, pz) && (tileset[px, pz] & SEEN) != 0;
 	}
 
 	public Vector3 RandomPos()
