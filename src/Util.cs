@@ -2,9 +2,12 @@ using UnityEngine;
 
 public static class Util
 {
+	/// <summary>
+	/// 0xAARRGGBB; a value whose top byte is 0 is an opaque 0xRRGGBB.
+	/// </summary>
 	public static Color Color(uint c)
 	{
-		return g.Int2Color(c);
+		return g.Int2Color((c >> 24) == 0 ? c | 0xFF000000 : c);
 	}
 
 	/// <summary>

@@ -89,11 +89,13 @@ public static class Host
 	static string Pos(float x, float y) { return "(" + Math.Round(x, 1) + ", " + Math.Round(y, 1) + ")"; }
 	static string Quote(string s) { return "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n") + "\""; }
 
+	static string Colour(Color c) { uint u = g.Color2Int(c); return u == 0xFFFFFFFF ? "" : " #" + u.ToString("X8"); }
+
 	/// <summary>Each shown text with its text, and each shown button with the item it holds, top to bottom.</summary>
 	static void Screen(TextWriter o)
 	{
 		var rows = Obj.FindObjectsOfType<Text>().Where(t => !t.bHide && t.color.a > 0.01f && !string.IsNullOrEmpty(t.text))
-			.Select(t => (t.y, t.x, "text " + t.name + " " + Pos(t.x, t.y) + " " + Quote(t.text)))
+			.Select(t => (t.y, t.x, "text " + t.name + " " + Pos(t.x, t.y) + " " + Quote(t.text) + Colour(t.color)))
 			.Concat(Obj.FindObjectsOfType<CtrlButton>().Where(b => !b.bHide && b.color.a > 0.01f)
 			.Select(b => ((b.top + b.bottom) / 2, (b.left + b.right) / 2, "button " + b.name + " " + Pos((b.left + b.right) / 2, (b.top + b.bottom) / 2)
 				+ (b.GetComponentInChildren<Item>() != null ? " " + Quote(b.GetComponentInChildren<Item>().name) : ""))));

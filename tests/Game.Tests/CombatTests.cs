@@ -37,6 +37,18 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void AHitOnAMonsterShowsItsNumber()
+	{
+		Player p = Play.NewGame();
+		Monster m = Spawn(p, 0);
+		m.maxhp = 100;
+		m.hp = 100;
+		p.target = m;
+		for (int i = 0; i < 300 && m.hp == 100; i++) Engine.Step();
+		Assert.Matches("text itemnumberfont\\(Clone\\) .* \"" + (100 - m.hp) + "\" #..FF6666", Play.Run("screen"));
+	}
+
+	[Fact]
 	public void AMonstersDeathDropsWhatItsKindCarries()
 	{
 		Player p = Play.NewGame();

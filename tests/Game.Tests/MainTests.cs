@@ -88,6 +88,7 @@ public class MainTests
 		Assert.Equal(2, Stage.a.stageNum);
 		Assert.Equal(2, p.maxstage);
 		Assert.Equal(2, Player.GetGameSetup("maxstage").AsInt);
+		Assert.Contains("text Level (158, 91) \"2F\"", Play.Run("screen"));
 		Assert.True(Vector3.Distance(p.position, Tile(6)) < 1.1f);
 
 		p.SetDestination(Tile(6));
