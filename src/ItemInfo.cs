@@ -283,7 +283,7 @@ public class ItemInfo : Obj
 
 	void Update()
 	{
-		if (item != null) SetPos ();
+		SetPos ();
 	}
 
 

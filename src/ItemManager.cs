@@ -25,34 +25,65 @@ public class ItemManager : Obj
 	{
 		if (item == null) return;
 		bQuickInfo = bQuick;
+		itemInfo.gameObject.SetActive(true);
 		itemInfo.SetItem(item, bQuick, price);
 		ChangeItemState();
 	}
 
 	public void HideInfo()
 	{
-		if (bQuickInfo || scene.currentEvent == null || !scene.currentEvent.bClickable) itemInfo.bHide = true;
+		if (bQuickInfo || scene.currentEvent == null || !scene.currentEvent.bClickable) Hide();
 		ChangeItemState();
 	}
 
 	/// <summary>
-	/// Brings the quick-bar counts and E marks and the equipment's texts up to date with the items,
-	/// and shows the Use and Learn buttons as the item last pressed allows. It runs while an item moves between slots, so it leaves the
-	/// inventory's weight to Player.SetInfo.
+	/// The info stays inactive while hidden, so that its Update follows no item.
+	/// </summary>
+	void Hide()
+	{
+		itemInfo.bHide = true;
+		itemInfo.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// An info not shown from the quick bar goes with the panels it was shown on (Use closes them).
+	/// </summary>
+	void Update()
+	{
+		if (!itemInfo.bHide && !bQuickInfo && !inventory.bShowInventory && !SpellBook.bShow) Hide();
+	}
+
+	bool bChanging = false;
+	int count = 0;
+
+	/// <summary>
+	/// Brings the quick-bar counts and E marks, the weight and the equipment's texts up to date
+	/// with the items, and shows the Use and Learn buttons as the item last pressed allows. While
+	/// an item is between slots (an inventory slot is empty for that moment) the counts wait for
+	/// the call that follows the move. A quick slot that lets its item go calls this again: that
+	/// call is left out.
 	/// </summary>
 	public void ChangeItemState()
 	{
-		Quickbar bar = FindObjectOfType<Quickbar>();
-		if (bar != null)
-			foreach (QuickSlot q in bar.quickSlot)
-				if (q != null) {
-					q.SetStackNumber();
-					q.CheckEquip();
-				}
+		if (bChanging) return;
+		bChanging = true;
+		if (!inventory.list.Exists(s => s.item == null)) {
+			Quickbar bar = FindObjectOfType<Quickbar>();
+			if (bar != null)
+				foreach (QuickSlot q in bar.quickSlot)
+					if (q != null) {
+						q.SetStackNumber();
+						q.CheckEquip();
+					}
+			inventory.SetInfoText();
+		}
 		Item last = itemInfo.item;
-		if (last == null) itemInfo.bHide = true;
+		// An item that leaves the bag (thrown away, used, crafted, sold) takes the info with it.
+		if (last == null || inventory.list.Count < count) Hide();
+		count = inventory.list.Count;
 		equipment.SetInfoText();
 		inventory.btnUse.bHide = !(last is Potion || last is Scroll);
 		inventory.learnBtn.bHide = !(last is Scroll);
+		bChanging = false;
 	}
 }

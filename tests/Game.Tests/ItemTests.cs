@@ -90,12 +90,14 @@ public class ItemTests
 		Drag(potion, potion.x + 10, potion.y - 10);
 		Assert.Contains("\"Choose an item to use first.\"", Play.Run("tap 42 -60", "screen", "tap 0 -30"));
 		Tap(Slot(1, 0));
-		Play.Run("tap 136 -60");
+		s = Play.Run("tap 136 -60", "screen");
 		Assert.Equal(6, Inventory.a.list.Count);
 		Assert.DoesNotContain(Inventory.a.list, l => l.item.type == 1 && l.item.index == 0);
+		Assert.Contains("text weight (2, 70) \"15/50\"", s);
+		Assert.DoesNotContain("text name ", s);
 
 		Tap(Slot(0, 0));
-		Play.Run("tap 42 -60");
+		Assert.DoesNotContain("text name ", Play.Run("tap 42 -60", "screen"));
 		Assert.Equal(22, p.hp);
 		Assert.Equal(5, Inventory.a.list.Count);
 		Assert.False(Inventory.a.bShowInventory);
@@ -157,6 +159,30 @@ public class ItemTests
 		Assert.Equal(1, p.eatFoodNum);
 		Tap(quick[0]);
 		Assert.Contains("\"I have none left.\"", Tap(quick[0]) + Play.Run("screen"));
+	}
+
+	[Fact]
+	public void TheQuickBarSwapsAWeaponForTheEquippedOneAndLetsATrashedOneGo()
+	{
+		Open(Item.MakeID(1, 1), Item.MakeID(1, 0));
+		QuickSlot[] quick = Object.FindObjectOfType<Quickbar>().quickSlot;
+		EquiptSlot weapon = Equipment.a.equip[0];
+		Drag(Slot(1, 1), weapon.x, weapon.y);
+		Drag(Slot(1, 0), quick[0].x, quick[0].y);
+		Drag(weapon, quick[1].x, quick[1].y);
+		Play.Run("tap 152 -82");
+		Tap(quick[0]);
+		Assert.Equal(Item.MakeID(1, 0), weapon.item.id);
+		Assert.Equal(Item.MakeID(1, 1), Inventory.a.list.Single().item.id);
+		string s = Play.Run("screen");
+		Assert.Contains("text itemnumberfont(Clone) (-96, -90) \"E\"", s);
+		Assert.DoesNotContain("(-79, -90) \"E\"", s);
+		Assert.Equal(Item.MakeID(1, 0), quick[0].item.id);
+
+		Play.Run("tap 152 -82");
+		Tap(Slot(1, 1));
+		Play.Run("tap 136 -60");
+		Assert.Null(quick[1].item);
 	}
 
 	[Fact]

@@ -60,7 +60,7 @@ public class SpellTests
 		foreach (int idx in new[] { 14, 14, 10 }) Inventory.a.AddItem(Item.MakeID(Scroll.TYPE, idx));
 		Play.Run("tap 152 -82");
 		ItemSlot protect = Inventory.a.list[0];
-		ItemInfo info = Object.FindObjectOfType<ItemInfo>();
+		ItemInfo info = ItemManager.a.itemInfo;
 		Tap(protect);
 		Assert.Equal("???", info.GetChild<Text>("name").text);
 		Assert.Equal("An unknown scroll.\n\nMana:2\nSchool:?", info.GetChild<Text>("data").text);
