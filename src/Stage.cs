@@ -43,7 +43,16 @@ public class Stage : Obj
 	public int stageNum = 1;
 	public int textureIndex;
 	public int bossIndex;
-	public bool bPause = true;
+	bool _bPause = true;
+	bool bRun = false;
+	/// <summary>
+	/// True while the hero has nothing to do. Set false (the rest button), the stage runs until it
+	/// is set true again.
+	/// </summary>
+	public bool bPause {
+		get { return _bPause; }
+		set { _bPause = value; bRun = !value; }
+	}
 	public bool bLoadingDone = false;
 	public Minimap map;
 
@@ -218,7 +227,7 @@ public class Stage : Obj
 		if (enter != 0) ChangeFloor();
 		Player p = Player.a;
 		bool bWalking = p.pathfind.bWalking;
-		bPause = bHide || !bLoadingDone || !(bWalking || p.target != null || p.state == Character.State.ATTACK
+		_bPause = bHide || !bLoadingDone || !(bRun || bWalking || p.target != null || p.state == Character.State.ATTACK
 			|| p.state == Character.State.ACTION || p.bStun || p.bSleep || p.hp <= 0 || Projectile.flying > 0);
 
 		bool bMonsterShown = false;

@@ -139,8 +139,14 @@ public class MainTests
 	{
 		Player p = Play.NewGame();
 		p.hp = 10;
+		Play.Tap(p.position + new Vector3(0, -0.5f, 2));
+		Play.Run("wait 60");
+		Assert.True(p.turn > 0.5f && !p.pathfind.bWalking);
+		float turn = p.turn, fp = p.fp;
 		Play.Run("drag 152 -66 152 -66 120");
 		Assert.True(p.hp > 20);
+		Assert.InRange(p.turn - turn, 1.9f, 2.2f);
+		Assert.Equal(fp - (p.turn - turn) * 0.02f, p.fp, 3);
 		Assert.True(Stage.a.bPause);
 
 		Monster.Set(p.position + Vector3.right * 2, 0);
