@@ -82,6 +82,8 @@ public class Player : Character
 	public override float maxhp { get { return 10 + vitality * 2 + level * classHPBonus; } }
 	public override float maxmp { get { return willpower + intellect / 2 + level * classMPBonus; } }
 	public override float criticalRate { get { return 2f + agility / 10f; } }
+	public override float attackAccurate { get { return 60 + agility * 2 + Equipped("Accuracy"); } }
+	public override float parryRate { get { return 5 + agility / 2 + Equipped("Parry"); } }
 
 	public EquiptSlot[] equip { get { return Equipment.a.equip; } }
 	public Weapon weapon { get { return equip[0].item as Weapon; } }
@@ -159,8 +161,6 @@ public class Player : Character
 		attackRange = w != null && w.type == 11 ? ARROW_RANGE : DEFAULT_ATTACKRANGE;
 		armorRate = Equipped("Armor") / 100f;
 		blockRate = Equipped("Block");
-		parryRate = 5 + agility / 2 + Equipped("Parry");
-		attackAccurate = 60 + agility * 2 + Equipped("Accuracy");
 		if (w != null) EquipWeapon("weapon_" + w.category);
 		else UnequipWeapon();
 		if (Equipment.a.bShow) Equipment.a.SetInfoText();

@@ -106,7 +106,7 @@ public class CombatTests
 		Assert.Contains("\"Needs arrows\"", Play.Run("wait 60", "screen"));
 
 		p.target = null;
-		p.parryRate = 0;
+		p.agility = -10;
 		Monster drake = Spawn(p, 9, 2);
 		drake.transform.rotation = Quaternion.LookRotation(Vector3.back);
 		drake.attackAccurate = 100;
@@ -160,6 +160,25 @@ public class CombatTests
 		Assert.Equal(2, Player.GetGameSetup("maxlevel").AsInt);
 	}
 
+	[Fact]
+	public void AccuracyAndParryFollowAgilityAsItChanges()
+	{
+		Player p = Play.NewGame();
+		p.level = 3;
+		p.xp = p.maxxp;
+		Assert.Contains("\"Agility +1\"", Play.Run("wait 40", "screen"));
+		Play.Run("tap 70 0", "tap -30 -30");
+		string s = Play.Run("tap 152 -82", "screen");
+		Assert.Contains("Accuracy 82 ", s);
+		Assert.Contains("Parry 10\"", s);
+		StatusEffect.On("Bless", p);
+		s = Play.Run("tap 152 -82", "tap 152 -82", "screen");
+		Assert.Contains("Accuracy 86 ", s);
+		Assert.Contains("Parry 11\"", s);
+		StatusEffect.Off("Bless", p);
+		Assert.Contains("Accuracy 82 ", Play.Run("tap 152 -82", "tap 152 -82", "screen"));
+	}
+
 	static string Hit(Character target, Character attacker, Projectile prj = null)
 	{
 		foreach (Text t in Object.FindObjectsOfType<Text>().Where(t => t.name == "itemnumberfont(Clone)")) Object.DestroyImmediate(t.gameObject);
@@ -179,24 +198,24 @@ public class CombatTests
 		p.transform.rotation = Quaternion.LookRotation(Vector3.forward);
 		m.transform.rotation = Quaternion.LookRotation(Vector3.forward);
 		Random.InitState(5);
-		p.parryRate = 0;
+		p.agility = -10;
 		p.blockRate = 0;
 		m.attackAccurate = 100;
 		Assert.Equal("hit", Hit(p, m));
-		p.parryRate = 100;
+		p.agility = 190;
 		Assert.Equal("dodge", Hit(p, m));
-		p.parryRate = 0;
+		p.agility = -10;
 		p.blockRate = 100;
 		Assert.Equal("block", Hit(p, m));
 		Assert.Equal("block", Hit(p, m, PrjMagic.Make("fireball", m, p, new float[] { 1, 2 })));
 		m.attackAccurate = 0;
-		p.parryRate = 100;
+		p.agility = 190;
 		Assert.Equal("miss", Hit(p, m));
 		StatusEffect.On("DefArrow", p);
 		Assert.Equal("absorb", Hit(p, m, PrjArrow.Make("arrow", m, p, new float[] { 1, 2 })));
 		StatusEffect.On("Stone", p);
 		m.attackAccurate = 100;
-		p.parryRate = 0;
+		p.agility = -10;
 		p.blockRate = 0;
 		Assert.Equal("absorb", Hit(p, m));
 
