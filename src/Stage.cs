@@ -15,6 +15,10 @@ public class Stage : Obj
 	public struct Bound { public int x, y, w, h; }
 
 	public const int MAX_STAGE = 10;
+	/// <summary>
+	/// The monster-data rows of the bosses of floors 5 and 10, which no floor has at random.
+	/// </summary>
+	static readonly int[] BOSSES = { 8, 24 };
 	const int SEEN = 1 << 29, MONSTER = 1 << 30, BOSS = 1 << 31;
 	const int SIGHT = 4;
 	const float FOOD_PER_TURN = 0.02f;
@@ -417,13 +421,13 @@ public class Stage : Obj
 
 		List<int> ids = new List<int>();
 		int rows = CSVReader.GetLength("monster-data") - 1;
-		for (int id = 0; id < rows - 1; id++) {
+		for (int id = 0; id < rows; id++) {
 			string[] s = CSVReader.GetRowData("monster-data", id + 1);
-			if (int.Parse(s[1]) <= stageNum && stageNum <= int.Parse(s[13])) ids.Add(id);
+			if (System.Array.IndexOf(BOSSES, id) < 0 && int.Parse(s[1]) <= stageNum && stageNum <= int.Parse(s[13])) ids.Add(id);
 		}
 		for (int i = 0; i < 4 + stageNum && ids.Count > 0; i++)
 			Put(rooms[Random.Range(1, rooms.Count)], 1, Block.Type.FLOOR, MONSTER | ids[Random.Range(0, ids.Count)] << 12);
-		if (bBoss) Put(rooms[rooms.Count / 2], 1, Block.Type.FLOOR, MONSTER | BOSS | (rows - 1) << 12);
+		if (bBoss) Put(rooms[rooms.Count / 2], 1, Block.Type.FLOOR, MONSTER | BOSS | BOSSES[stageNum / 5 - 1] << 12);
 	}
 
 	static int Code(Block.Type k)

@@ -53,26 +53,29 @@ public class CombatTests
 	{
 		Player p = Play.NewGame();
 		Random.InitState(3);
-		int[][] specials = { new[] { 12, 0, 9 }, new[] { 13, 8, 6 }, new[] { 14, 14, 25 }, new[] { 15, 6, 6 } };
+		int[][] specials = { new[] { 13, 0, 9 }, new[] { 14, 8, 6 }, new[] { 15, 14, 25 }, new[] { 16, 6, 6 } };
 		foreach (int[] s in specials) {
 			Spawn(p, s[0], 2).hp = 0;
 			Engine.Step(2);
 			Assert.True(Holds(s[1], s[2]));
 		}
-		Monster five = Spawn(p, 16, 3);
-		Spawn(p, 17, 2).hp = 0;
+		Monster five = Spawn(p, 17, 3);
+		Spawn(p, 18, 2).hp = 0;
 		Engine.Step(2);
 		Assert.False(Holds(1, 30));
 		Assert.Equal(0, five.hp);
 		Engine.Step(2);
 		Assert.True(five == null);
-		Spawn(p, 17, 2).hp = 0;
+		Spawn(p, 18, 2).hp = 0;
 		Engine.Step(2);
 		Assert.True(Holds(1, 30));
 
-		Monster boss = Spawn(p, 18, 2);
+		Spawn(p, 9, 2).hp = 0;
+		Engine.Step(2);
+		Assert.Equal(0f, Player.GetGameSetup("achieve_5floor").AsFloat);
+		Monster boss = Spawn(p, 8, 2);
 		boss.ai.bBoss = true;
-		Stage.a.bossIndex = 18;
+		Stage.a.bossIndex = 8;
 		for (int i = 0; i < 10; i++) boss.AttackedBy(p, PrjArrow.Make("arrow", p, boss, new float[] { 0, 0 }));
 		int items = Inventory.a.list.Count, gold = p.gold;
 		boss.hp = 0;
@@ -82,6 +85,10 @@ public class CombatTests
 		Assert.True(Inventory.a.list.Count >= items + 3);
 		Assert.InRange(p.gold - gold, 50, 100);
 		Assert.Contains("\"Found " + (p.gold - gold) + " gold!\"", Play.Run("screen"));
+		Assert.Equal(100f, Player.GetGameSetup("achieve_5floor").AsFloat);
+		Spawn(p, 24, 2).hp = 0;
+		Engine.Step(2);
+		Assert.Equal(100f, Player.GetGameSetup("achieve_orcking").AsFloat);
 	}
 
 	[Fact]
@@ -107,7 +114,7 @@ public class CombatTests
 
 		p.target = null;
 		p.agility = -10;
-		Monster drake = Spawn(p, 9, 2);
+		Monster drake = Spawn(p, 10, 2);
 		drake.transform.rotation = Quaternion.LookRotation(Vector3.back);
 		drake.attackAccurate = 100;
 		p.DoAction();

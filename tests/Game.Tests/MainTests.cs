@@ -103,6 +103,7 @@ public class MainTests
 		Stage.a.EnterDungeon(true);
 		Play.Run("wait 1");
 		Assert.True(Stage.bMaxStage);
+		Assert.Equal(24, Stage.a.bossIndex);
 		Assert.Throws<System.Exception>(() => Tile(5));
 	}
 
@@ -111,7 +112,7 @@ public class MainTests
 	{
 		Player p = Play.NewGame();
 		Block door = Block.Make(p.position + Vector3.forward, Block.Type.BOSSDOOR);
-		Stage.a.bossIndex = 18;
+		Stage.a.bossIndex = 8;
 		p.target = door;
 		Assert.Contains("\"The boss still guards this door.\"", Play.Run("wait 90", "screen"));
 		Assert.True(door != null);
