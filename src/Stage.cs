@@ -8,7 +8,8 @@ using Pelvato;
 /// attacks or acts and pauses while the hero has nothing to do.
 /// A tile holds its kind in bits 0-3 (0 wall, 1 floor, 5 down stair, 6 up stair), the block on
 /// it in bits 4-7 (a code of kinds), its monster's row in bits 12-19, seen in bit 29, a monster
-/// in bit 30 and a boss in bit 31. The floors of this run are kept as they were left.
+/// in bit 30 and a boss in bit 31. The floors of this run, and the lists of their stocks and
+/// shops, are kept as they were left.
 /// </summary>
 public class Stage : Obj
 {
@@ -30,6 +31,7 @@ public class Stage : Obj
 		Block.Type.KEY, Block.Type.SPECIAL, Block.Type.SPECIALSCROLL, Block.Type.CRAFT, Block.Type.SECRET, Block.Type.STOCK
 	};
 	static Dictionary<int, int[,]> floors = new Dictionary<int, int[,]>();
+	static Dictionary<(int, int, int), List<int>> lists = new Dictionary<(int, int, int), List<int>>();
 
 	static Stage _instance = null;
 	public static Stage a {
@@ -73,6 +75,17 @@ public class Stage : Obj
 	public static void NewRun()
 	{
 		floors.Clear();
+		lists.Clear();
+	}
+
+	/// <summary>
+	/// The list of the stock or shop on a tile of this floor: the one kept from before, or else
+	/// the new one, kept from now on.
+	/// </summary>
+	List<int> Kept(int x, int z, List<int> list)
+	{
+		if (!lists.ContainsKey((stageNum, x, z))) lists[(stageNum, x, z)] = list;
+		return lists[(stageNum, x, z)];
 	}
 
 	public override void OnAwake()
@@ -334,6 +347,8 @@ public class Stage : Obj
 				if (code > 0) {
 					Block b = Block.Make(new Vector3(x, 0, z), kinds[code]);
 					if (GetTile(x - 1, z) != 0 && GetTile(x + 1, z) != 0) b.transform.rotation = Quaternion.Euler(0, 90, 0);
+					if (b is StockBlock) ((StockBlock)b).list = Kept(x, z, ((StockBlock)b).list);
+					if (b is ShopBlock) ((ShopBlock)b).list = Kept(x, z, ((ShopBlock)b).list);
 				}
 				if ((t & MONSTER) != 0) {
 					Monster m = Monster.Set(new Vector3(x, 0, z), (t >> 12) & 255);

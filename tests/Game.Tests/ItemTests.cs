@@ -238,6 +238,30 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void AStockKeepsItsItemsWhileTheHeroIsOnAnotherFloor()
+	{
+		Player p = Play.NewGame();
+		Vector3 at = p.position + Vector3.forward;
+		Stage.a.tileset[(int)at.x, (int)at.z] |= 15 << 4;
+		for (int i = 0; i < 2; i++) {
+			Stage.a.EnterDungeon(true);
+			Play.Run("wait 1");
+			Stage.a.EnterDungeon(false);
+			Play.Run("wait 1");
+			Block.GetBlock(at).AttackedBy(p);
+			Play.Run("wait 1");
+			if (i == 0) {
+				Inventory.a.AddItem(Item.MakeID(3, 2));
+				Drag(Inventory.a.list[0], -85, 5);
+				Play.Run("tap 152 -82");
+			}
+		}
+		Assert.Contains("text weight (-155, 70) \"10/200\"", Play.Run("screen"));
+		Drag(Stock.a.GetComponentsInChildren<StockSlot>().Single(), 75, 0);
+		Assert.Equal(Item.MakeID(3, 2), Inventory.a.list.Single().item.id);
+	}
+
+	[Fact]
 	public void TheCraftBoxUpgradesWithAStoneOrFollowsARecipe()
 	{
 		Player p = Play.NewGame();
