@@ -22,8 +22,6 @@ public static class Sound
 		effect = go.AddComponent<AudioSource>();
 	}
 
-	public static AudioSource music { get { Init(); return bg; } }
-
 	public static bool bMute {
 		get { return _bMute; }
 		set { _bMute = value; UpdateBg(); }

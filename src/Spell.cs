@@ -28,14 +28,14 @@ public class Spell : Item
 	/// <summary>
 	/// The index of the spell with that name key.
 	/// </summary>
-	public static int Find(string key)
+	public static new int Find(string key)
 	{
 		foreach (string[] row in CSVReader.SplitCsvGrid("spell-data"))
 			if (row[1] == key) return int.Parse(row[0]);
 		throw new System.ArgumentException("no spell " + key);
 	}
 
-	public static Spell Make(int idx)
+	public static new Spell Make(int idx)
 	{
 		Spell spell = new GameObject().AddComponent<Spell>();
 		spell.SetSpell(TYPE, idx);

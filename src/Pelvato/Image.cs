@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 using Pelvato;
 
 namespace Pelvato
@@ -73,14 +72,6 @@ namespace Pelvato
 	public class Clipping : Obj
 	{
 		public float _px, _py, _pw, _ph;
-		static Clipping last = null;
-		List<Obj> items = new List<Obj>();
-
-		public override void OnAwake()
-		{
-			last = this;
-		}
-
 		public void SetMesh()
 		{
 			MeshFilter f = GetComponent<MeshFilter>();
@@ -92,17 +83,11 @@ namespace Pelvato
 			f.mesh = new Mesh { vertices = new Vector3[] { o, o + new Vector3(_pw, 0, 0), o + new Vector3(0, _ph, 0), o + new Vector3(_pw, _ph, 0) } };
 		}
 
-		public bool Contains(float px, float py)
-		{
-			return px >= _px && px <= _px + _pw && py >= _py && py <= _py + _ph;
-		}
-
 		/// <summary>
 		/// The item is drawn only inside the last clipping made.
 		/// </summary>
 		public static void AddItem(Obj item)
 		{
-			last.items.Add(item);
 			Renderer r = item.GetComponent<Renderer>();
 			if (r != null) r.material.shader = Shader.Find("Pelvato/Clipped");
 		}
@@ -132,10 +117,6 @@ namespace Pelvato
 public class Gauge : Image
 {
 	float fullWidth = -1;
-
-	public float value {
-		get { return fullWidth > 0 ? component.size.x / fullWidth : 1; }
-	}
 
 	public void SetValue(float v)
 	{

@@ -25,7 +25,6 @@ namespace UnityEngine
 	{
 		class User : ILocalUser
 		{
-			public bool authenticated { get { return false; } }
 			public void Authenticate(Action<bool> callback) { callback(false); }
 		}
 		static User user = new User();
@@ -33,7 +32,6 @@ namespace UnityEngine
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { callback(false); }
 		public static void ReportScore(long score, string board, Action<bool> callback) { callback(false); }
 		public static void ShowAchievementsUI() { Console.Out.WriteLine("Social: achievements (not signed in)"); }
-		public static void ShowLeaderboardUI() { Console.Out.WriteLine("Social: leaderboard (not signed in)"); }
 	}
 }
 
@@ -41,7 +39,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface ILocalUser
 	{
-		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);
 	}
 }

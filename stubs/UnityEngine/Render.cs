@@ -20,16 +20,13 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset;
 		public Vector2 mainTextureScale = new Vector2(1, 1);
 		public Shader shader;
-		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material m)
 		{
 			color = m.color; mainTexture = m.mainTexture; shader = m.shader; name = m.name;
 			mainTextureOffset = m.mainTextureOffset; mainTextureScale = m.mainTextureScale;
-			colors = new Dictionary<string, Color>(m.colors);
 		}
-		public void SetColor(string property, Color c) { if (property == "_Color") color = c; else colors[property] = c; }
-		public Color GetColor(string property) { return property == "_Color" ? color : colors[property]; }
+		public void SetColor(string property, Color c) { if (property == "_Color") color = c; }
 	}
 
 	public class Renderer : Component
@@ -213,15 +210,12 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length = 1;
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
-		public float volume = 1;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }

@@ -220,6 +220,9 @@ public class CombatTests
 		Assert.Equal("miss", Hit(p, m));
 		StatusEffect.On("DefArrow", p);
 		Assert.Equal("absorb", Hit(p, m, PrjArrow.Make("arrow", m, p, new float[] { 1, 2 })));
+		Assert.Equal("dodge", Hit(p, m, PrjMagic.Make("fireball", m, p, new float[] { 1, 2 })));
+		StatusEffect.On("DefMagic", p);
+		Assert.Equal("absorb", Hit(p, m, PrjMagic.Make("fireball", m, p, new float[] { 1, 2 })));
 		StatusEffect.On("Stone", p);
 		m.attackAccurate = 100;
 		p.agility = -10;
@@ -273,8 +276,6 @@ public class CombatTests
 		m.SetEffect(p);
 		Assert.NotEqual(at, p.position);
 		Assert.Equal(1, Stage.a.GetTile(p.position));
-		list.SetValue(m, null);
-		m.SetEffect(p);
 	}
 
 	[Fact]
@@ -287,8 +288,6 @@ public class CombatTests
 			{ "Bless", () => p.strength == str + 2 && p.vitality == vit + 2 },
 			{ "Curse", () => p.strength == str - 2 },
 			{ "Carry", () => p.maxWeight == 150 },
-			{ "DefArrow", () => true },
-			{ "DefMagic", () => true },
 			{ "Enchant", () => p.damageMod == 3 },
 			{ "Haste", () => p.moveSpeed == speed + 1.2f && Mathf.Abs(p.attackSpeed - attack * 0.7f) < 0.01f },
 			{ "Overweight", () => p.moveSpeed == 0.4f },

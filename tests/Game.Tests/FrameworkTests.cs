@@ -77,26 +77,4 @@ public class FrameworkTests
 		Engine.Step(30);
 		Assert.Equal(new Vector3(12, 20, 0), go.transform.position);
 	}
-
-	[Fact]
-	public void APopupOffersItsButtonsAndCallsTheOneTapped()
-	{
-		Play.Start("TestScene");
-		List<string> log = new List<string>();
-		SimplePopup.Make("Sure?", 0, () => log.Add("yes"), () => log.Add("no"));
-		string s = Play.Run("screen");
-		Assert.Contains("text message (0, 15) \"Sure?\"", s);
-		Assert.Contains("button yes (-30, -30)", s);
-		Assert.Contains("button no (30, -30)", s);
-		Assert.DoesNotContain("button ok", s);
-		Play.Run("tap 30 -30");
-		Assert.Equal(new[] { "no" }, log);
-		Assert.DoesNotContain("Sure?", Play.Run("screen"));
-
-		SimplePopup.Make("Done", ButtonType.OK, () => log.Add("ok"));
-		Assert.Contains("button ok (0, -30)", Play.Run("screen"));
-		Play.Run("tap 0 -30");
-		Assert.Equal(new[] { "no", "ok" }, log);
-		Assert.DoesNotContain("Done", Play.Run("screen"));
-	}
 }

@@ -165,14 +165,14 @@ public class MainTests
 		Engine.Step();
 		Assert.Contains("text HPNum (-123, -69) \"10/40\"", Play.Run("screen"));
 		PlayerUI ui = PlayerUI.a;
-		Assert.Equal(0.25f, ui.GetChild<Gauge>("HP").value, 2);
-		Assert.Equal(90f, ui.GetChild("time1").transform.localEulerAngles.z, 1);
+		Assert.Equal(7.5f, ui.GetChild<Gauge>("HP").component.size.x, 2);
+		Assert.Equal(90f, ui.GetChild("time1").transform.localRotation.eulerAngles.z, 1);
 		Monster m = Monster.Set(p.position + Vector3.forward * 3, 1);
 		m.SetShow();
 		p.target = m;
 		Engine.Step();
 		Assert.Contains("text Target (0, 84) \"Goblin\"", Play.Run("screen"));
-		Assert.Equal(1f, ui.GetChild("Target").GetComponentInChildren<Gauge>().value);
+		Assert.Equal(30f, ui.GetChild("Target").GetComponentInChildren<Gauge>().component.size.x);
 		Object.DestroyImmediate(m.gameObject);
 
 		StatusEffect.On("Haste", p);

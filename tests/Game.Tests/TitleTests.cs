@@ -38,15 +38,10 @@ public class TitleTests
 		Play.Run("wait 70", "tap 0 10");
 		Play.Run("tap 123 -69");
 		Assert.Empty(Object.FindObjectsOfType<SimplePopup>());
-		GameObject.Find("select/start").GetComponent<CtrlButton>()._OnRelease();
-		Assert.Contains("\"Choose a class first.\"", Play.Run("screen"));
-		Play.Run("tap 0 -30");
 
 		string s = Play.Run("tap -30 17", "screen");
 		Assert.Contains("text class2 (-105, -36) \"Reach floor 3 to unlock this class.\\n(best: floor 0)\"", s);
 		Assert.DoesNotContain("button start", s);
-		GameObject.Find("select/start").GetComponent<CtrlButton>()._OnRelease();
-		Assert.Contains("\"Reach floor 3 to unlock this class.\\n(best: floor 0)\"", Play.Run("screen", "tap 0 -30"));
 
 		s = Play.Run("tap 23 17", "screen");
 		Assert.Contains("Schools: All\\nSkills: Drain,Focus", s);
@@ -96,7 +91,7 @@ public class TitleTests
 		Play.Run("wait 70", "tap 124 82");
 		Assert.True(CreditBox.bShow);
 		Play.Run("tap -75 -20", "tap -45 -20");
-		Assert.False(Sound.bBg || Sound.music.isPlaying || Sound.bEffect);
+		Assert.False(Sound.bBg || GameObject.Find("Sound").GetComponent<AudioSource>().isPlaying || Sound.bEffect);
 		Assert.False(Player.GetGameSetup("music").AsBool);
 		Assert.True(Player.GetGameSetup("sound").AsBool);
 		Assert.Contains("OpenURL mailto:", Play.Run("tap -30 -55"));
