@@ -52,7 +52,7 @@ public class Monster : Character {
 						break;
 					case "Teleport":
 						// A target carrying DefMagic is never teleported.
-						if (GetComponent<DefMagic>()) {
+						if (target.GetComponent<DefMagic>()) {
 						} else {
 						Vector3 rpos = Stage.a.RandomPos();
 						target.transform.position = rpos;

@@ -276,6 +276,10 @@ public class CombatTests
 		m.SetEffect(p);
 		Assert.NotEqual(at, p.position);
 		Assert.Equal(1, Stage.a.GetTile(p.position));
+		at = p.position;
+		StatusEffect.On("DefMagic", p);
+		m.SetEffect(p);
+		Assert.Equal(at, p.position);
 	}
 
 	[Fact]
