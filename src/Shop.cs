@@ -81,6 +81,7 @@ public class Shop : Control
 	
 	public void EnterShop(List<int> _list)
 	{
+		Close();
 		list				 = _list;
 		
 		list.Sort((x, y) =>

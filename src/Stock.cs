@@ -84,6 +84,9 @@ public class Stock : Control {
 	/// Shares the block's list, so Put and Pop change the block's own contents.
 	/// </summary>
 	public void Enter(List<int> _list){
+		foreach(StockSlot old in GetComponentsInChildren<StockSlot>())
+			Destroy(old.gameObject);
+		currentWeight = 0;
 		list = _list;
         // Sorts by the low 4 bits first, then by the remaining bits.
         list.Sort(delegate(int x, int y){

@@ -192,6 +192,7 @@ public class ItemTests
 		ShopBlock block = (ShopBlock)Block.Make(p.position + Vector3.forward, Block.Type.SHOP);
 		Assert.Equal(6, block.list.Count);
 		block.AttackedBy(p);
+		block.AttackedBy(p);
 		Play.Run("wait 1");
 		ShopSlot[] slots = Shop.a.GetComponentsInChildren<ShopSlot>();
 		Assert.Equal(6, slots.Length);
@@ -256,7 +257,8 @@ public class ItemTests
 				Play.Run("tap 152 -82");
 			}
 		}
-		Assert.Contains("text weight (-155, 70) \"10/200\"", Play.Run("screen"));
+		Block.GetBlock(at).AttackedBy(p);
+		Assert.Contains("text weight (-155, 70) \"10/200\"", Play.Run("wait 1", "screen"));
 		Drag(Stock.a.GetComponentsInChildren<StockSlot>().Single(), 75, 0);
 		Assert.Equal(Item.MakeID(3, 2), Inventory.a.list.Single().item.id);
 	}
