@@ -172,8 +172,9 @@ namespace Pelvato
 			ctrlList.Sort(CtrlSort);
 			
 			if(Input.anyKeyDown){
-				if(Event.current!=null && Event.current.isKey)
-					EventKeyPress(Event.current.keyCode);
+				foreach(KeyCode k in Enum.GetValues(typeof(KeyCode)))
+					if(Input.GetKeyDown(k))
+						EventKeyPress(k);
 			}
 					
 		if (Input.touches.Length > 0)

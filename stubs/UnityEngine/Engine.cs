@@ -39,7 +39,7 @@ namespace UnityEngine
 				held = nextTouches.FindAll(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
 				nextTouches = new List<Touch>();
 				Input.anyKeyDown = nextKey != null;
-				Event.current = nextKey == null ? null : new Event { isKey = true, keyCode = nextKey.Value };
+				Input.keyDown = nextKey;
 				nextKey = null;
 				Time.frameCount++;
 				Time.time += Time.deltaTime;
@@ -178,18 +178,13 @@ namespace UnityEngine
 	{
 		public static Touch[] touches = new Touch[0];
 		public static bool anyKeyDown;
+		internal static KeyCode? keyDown;
+		public static bool GetKeyDown(KeyCode key) { return keyDown == key; }
 		public static int touchCount { get { return touches.Length; } }
 	}
 
 	public enum KeyCode
 	{
 		Escape = 27
-	}
-
-	public class Event
-	{
-		public static Event current;
-		public bool isKey;
-		public KeyCode keyCode;
 	}
 }
