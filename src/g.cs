@@ -132,7 +132,7 @@ public static class g {
 
 		fillImg.SetColor(g.Int2Color(colorf));
 		fillImg.SetScale(g.w/31, g.h/31, 1);
-		fillImg.SetPos(hw,hh,z);		
+		fillImg.SetPos(0,0,z);		
 		// Fading to 0 destroys the image when the tween ends, so the next call makes a new one.
 		fillImg.AddTween(new TweenColor(g.Int2Color(colort), _delay).EndEvent((a) => { 
 			if(colort == 0) {
