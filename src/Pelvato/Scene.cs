@@ -202,6 +202,7 @@ namespace Pelvato
 						}
 						break;
 
+					case TouchPhase.Canceled :
 					case TouchPhase.Ended :
 						// An end with nothing tracked is skipped, and j-- balances the j++ below.
 						if(inputevent_touch.Count == 0)
