@@ -117,8 +117,8 @@ public class PlayerUI : Obj {
 	}
 
 	/// <summary>
-	/// Positions follow text widths, so this must run after the numbers change. Init calls it and
-	/// Update does not.
+	/// Positions follow text widths, so this must run after the numbers change. Init and Update
+	/// call it.
 	/// </summary>
 	private void Align()
 	{
@@ -143,6 +143,7 @@ public class PlayerUI : Obj {
 		fp.SetValue (Player.a.fp / Player.a.maxfp);
 		float curFP = Mathf.Ceil(Mathf.Min (Player.a.fp, Player.a.maxfp));
 		fpnum.text = "" + curFP + '/' + Mathf.Ceil(Player.a.maxfp);
+		Align ();
 		// Yellow at full, red at 2 or less.
 		if (curFP >= Mathf.Ceil (Player.a.maxfp))
 			fpnum.color = Util.Color (0xFFFFFF00);
@@ -186,6 +187,7 @@ public class PlayerUI : Obj {
 			}
 			else
 			{
+				target.bHide = true;
 				if (_cTarget != Player.a.target)
 				{
 					if (_cTarget != null)
