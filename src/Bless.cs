@@ -47,6 +47,7 @@ public class Bless : StatusEffect {
             Player.a.vitBonus -= 2;
         }else{
             host.maxdam -= 1;
+            host.maxhp -= 2;
         }
     }
     protected override void OnUpdate()

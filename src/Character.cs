@@ -541,7 +541,7 @@ public abstract class Character : Unit {
             }
 			return;
         } else {
-            if(tempSpeed > 0f) {
+            if(tempSpeed >= 0f) {
                 animator.speed = tempSpeed;
                 tempSpeed = -1f;
                 pathfind.bPause = false;

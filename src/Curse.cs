@@ -46,6 +46,7 @@ public class Curse : StatusEffect {
             Player.a.vitBonus += 2;
         }else{
             host.maxdam += 1;
+            host.maxhp += 2;
         }
     }
     protected override void OnUpdate()

@@ -27,11 +27,11 @@ public class Overweight : StatusEffect {
     {
     }
     /// <summary>
-    /// At exactly equal weight, Check turns the effect on and this turns it off again.
+    /// Ends the effect once the weight is under the limit again.
     /// </summary>
     protected override void OnUpdate()
     {
-        if (Inventory.a.weight <= Player.a.maxWeight)
+        if (Inventory.a.weight < Player.a.maxWeight)
         {
             Off();
         }
