@@ -352,7 +352,7 @@ public class Block : Unit {
 			uvs[16] = new Vector2(1f, 1f);
 			uvs[19] = new Vector2(1f, 1f);
 			uvs[17] = new Vector2(1f, 1f);
-			uvs[19] = new Vector2(1f, 1f);
+			uvs[18] = new Vector2(1f, 1f);
 
 			uvs[20] = new Vector2(1f, 1f);
 			uvs[22] = new Vector2(1f, 1f);

@@ -88,6 +88,8 @@ public class Minimap : Control {
 		level.text = Stage.a.stageNum + "F";
 		level.SetColor(Util.Color(0x001A1612));
 
+		if (oritex != null)
+			Destroy(oritex);
 		// Instantiate makes a copy, so SetPixel never writes into the loaded asset.
 		oritex = Instantiate(Resources.Load<Texture2D>("Sprites/map"));
 

@@ -54,12 +54,6 @@ public class MultiGauge : Obj {
 	{
 		if (drawValue != getValue())
 		{
-			for (int i = 0; i < gauge.Length; i++)
-			{
-				// Segment i shows drawValue - i; at 2.5 the segments get 2.5, 1.5 and 0.5.
-				gauge[i].SetValue(drawValue - i);
-			}
-
 			// Halves the gap each frame and snaps within 0.1 so updates stop.
 			if (Mathf.Abs(drawValue - getValue()) < 0.1f)
 			{
@@ -68,6 +62,12 @@ public class MultiGauge : Obj {
 			else
 			{
 				drawValue = Mathf.Lerp(drawValue, getValue(), 0.5f);
+			}
+
+			for (int i = 0; i < gauge.Length; i++)
+			{
+				// Segment i shows drawValue - i; at 2.5 the segments get 2.5, 1.5 and 0.5.
+				gauge[i].SetValue(drawValue - i);
 			}
 		}
 	}

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// All times are milliseconds read from DateTime.Now.
+/// All times are milliseconds read from DateTime.Now, but stamp, which is Unix time in seconds.
 /// </summary>
 public class Timer
 {
@@ -36,7 +36,7 @@ public class Timer
 	}
 	public static int stamp
 	{
-		get { return (int)(DateTime.Now.Subtract(new DateTime(1970,1,1)).TotalSeconds);}
+		get { return (int)(DateTime.UtcNow.Subtract(new DateTime(1970,1,1)).TotalSeconds);}
 	}
 
 	public void resetTimer(int i)

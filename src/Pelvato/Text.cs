@@ -13,6 +13,7 @@ public sealed class Text : ObjGeneric< TextMesh>
 	public float _fontSize = 12;
 	public Color outlineColor = new Color(0,0,0);
 	TextMesh[] outline = new TextMesh[4];
+	Material[] outlineMaterial = new Material[4];
 	
 	public Text ()
 	{
@@ -107,8 +108,10 @@ public sealed class Text : ObjGeneric< TextMesh>
 					outline[i].lineSpacing = component.lineSpacing;
 					outline[i].offsetZ = component.offsetZ;
 					
-				// Each child gets its own copy of the material.
-				outline[i].GetComponent<Renderer>().sharedMaterial = new Material(GetComponent<Renderer>().sharedMaterial);
+				// Each child gets its own copy of the material, and the copy it had before is destroyed.
+				if (outlineMaterial[i] != null)
+					Destroy(outlineMaterial[i]);
+				outline[i].GetComponent<Renderer>().sharedMaterial = outlineMaterial[i] = new Material(GetComponent<Renderer>().sharedMaterial);
 			}
 			for(int i = 0; i < 4; i++ ){
 				// Offsets are i=0 (-size,0), i=1 (0,-size), i=2 (size,0), i=3 (0,size). C# % keeps
@@ -153,7 +156,7 @@ public sealed class Text : ObjGeneric< TextMesh>
 					text = text.Remove(spaceIndex, 1).Insert(spaceIndex, "\n");
 					str = str.Remove(spaceIndex, 1).Insert(spaceIndex, "\n");
 				}
-				prev_endspace = strIndex;
+				prev_endspace = spaceIndex;
 			}
 		}
 		
