@@ -38,7 +38,6 @@ namespace UnityEngine
 				Input.touches = nextTouches.ToArray();
 				held = nextTouches.FindAll(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
 				nextTouches = new List<Touch>();
-				Input.anyKeyDown = nextKey != null;
 				Input.keyDown = nextKey;
 				nextKey = null;
 				Time.frameCount++;
@@ -177,8 +176,8 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static Touch[] touches = new Touch[0];
-		public static bool anyKeyDown;
 		internal static KeyCode? keyDown;
+		public static bool anyKeyDown { get { return keyDown != null; } }
 		public static bool GetKeyDown(KeyCode key) { return keyDown == key; }
 		public static int touchCount { get { return touches.Length; } }
 	}
