@@ -126,7 +126,7 @@ public class CreditBox : Pelvato.Control
 				if (Res.lang != tempsel) {
 					// The language changes only after the warning popup is confirmed. The scene
 					// then goes back to Title so every text is loaded again.
-					SimplePopup.Make(Res.GetString("langwarn"+tempsel), 0,delegate(){
+					SimplePopup.Make(Res.GetString("langwarn"+tempsel), ButtonType.YES_NO,delegate(){
 						GetChild<CtrlButton>("lang"+Res.lang).SetColor(Util.Color (0xFF6A6A6A));
 						Res.lang = tempsel;
 						GetChild<CtrlButton>("lang"+Res.lang).SetColor(Util.Color (0xFFFFFFFF));

@@ -274,7 +274,7 @@ public class Inventory : Control
 			// A hidden tooltip means no item is selected, so a popup tells the player to choose
 			// one first.
 			if(ItemManager.a.itemInfo.bHide) {
-				SimplePopup.Make( Res.GetString(65),1, null, null);
+				SimplePopup.Make( Res.GetString(65),ButtonType.OK, null, null);
 			} else if((ItemManager.a.itemInfo.slot as ShopSlot)==null) //Not For Buy Mode
 				RemoveSlot(GetSlot(ItemManager.a.itemInfo.item));
 		});
@@ -287,7 +287,7 @@ public class Inventory : Control
 		btnUse = GetChild<CtrlButton>("btnUse");
 		btnUse.AddListener("OnRelease",(DeleGateEvent)delegate {
 			if(ItemManager.a.itemInfo.bHide) {
-				SimplePopup.Make(Res.GetString(66),1, null, null);
+				SimplePopup.Make(Res.GetString(66),ButtonType.OK, null, null);
 			} else if((ItemManager.a.itemInfo.slot as ShopSlot)==null) { //Not For Buy Mode
 				Item item	= ItemManager.a.itemInfo.slot.item;
 				// Weapons, shields and arrows are equipped rather than used, so Use ignores them.
@@ -305,7 +305,7 @@ public class Inventory : Control
 		learnBtn = GetChild<CtrlButton>("btnLearn");
 		learnBtn.AddListener("OnRelease",(DeleGateEvent)delegate {
 			if(ItemManager.a.itemInfo.bHide) {
-				SimplePopup.Make(Res.GetString(26),1, null, null);
+				SimplePopup.Make(Res.GetString(26),ButtonType.OK, null, null);
 			} else if((ItemManager.a.itemInfo.slot as ShopSlot)==null) {//Not For Buy Mode
 				if(ItemManager.a.itemInfo.slot.item is Scroll) {
 					// Learning goes ahead only when IsKnowSkill returns true. Otherwise a
@@ -315,11 +315,11 @@ public class Inventory : Control
 						if(Player.a.LearnSpell (ItemManager.a.itemInfo.slot.item as Scroll)) 
 						{
 							RemoveSlot(GetSlot(ItemManager.a.itemInfo.item));
-							SimplePopup.Make(Res.GetString(70),1, null, null);
+							SimplePopup.Make(Res.GetString(70),ButtonType.OK, null, null);
 						}
-					} else SimplePopup.Make(Res.GetString(40),1, null, null);
+					} else SimplePopup.Make(Res.GetString(40),ButtonType.OK, null, null);
 				} else {
-					SimplePopup.Make(Res.GetString(26),1, null, null);
+					SimplePopup.Make(Res.GetString(26),ButtonType.OK, null, null);
 				}
 			}
 		});

@@ -100,7 +100,7 @@ public class PauseMenu : Control {
 
 		button = GetChild<CtrlButton>("backmain");
 		button.AddListener ("OnRelease", delegate() {
-			SimplePopup.Make (Res.GetString(9), 0, delegate() {
+			SimplePopup.Make (Res.GetString(9), ButtonType.YES_NO, delegate() {
 				// Only a living player's exit is logged.
 				if (!Player.a.bDie)
 					Player.LogEvent("Leave");

@@ -193,7 +193,7 @@ public class SceneTITLE : Scene
 	
 	void DeleteGame(int idx)
 	{
-		SimplePopup.Make(Res.GetString(48), 0,
+		SimplePopup.Make(Res.GetString(48), ButtonType.YES_NO,
 		() => {
 			FileIO.Delete(gameSaveFile[idx]);
 			JSONNode gamelist = Player.LoadGameList(true);
@@ -259,7 +259,7 @@ public class SceneTITLE : Scene
 		
 		// Shown once after the final stage is reached; dismissing it clears the flag.
 		if(Stage.bMaxStage)
-			SimplePopup.Make(Res.GetString(58), 1, () => { Stage.bMaxStage = false; }, null);
+			SimplePopup.Make(Res.GetString(58), ButtonType.OK, () => { Stage.bMaxStage = false; }, null);
 	}
 	
 	void InitButton()
@@ -296,16 +296,16 @@ public class SceneTITLE : Scene
 		startButton.x = g.hw - 37;
 		startButton.AddListener("OnRelease", () => {
 			if(selectClass == null)
-				SimplePopup.Make(Res.GetString(11), 1, null, null);
+				SimplePopup.Make(Res.GetString(11), ButtonType.OK, null, null);
 			else
 			{
 				int index = int.Parse(selectClass.name);
 				// A requirement of -1 marks a class that can never be started, checked before the
 				// stage requirement.
 				if(int.Parse(classData[index][1]) == -1)
-					SimplePopup.Make(Res.GetString(12), 1, null, null);
+					SimplePopup.Make(Res.GetString(12), ButtonType.OK, null, null);
 				else if(Player.GetGameSetup("maxstage").AsInt < int.Parse(classData[index][1]))
-					SimplePopup.Make(string.Format(Res.GetString(72), int.Parse(classData[index][1]), Player.GetGameSetup("maxstage").AsInt), 1, null, null);
+					SimplePopup.Make(string.Format(Res.GetString(72), int.Parse(classData[index][1]), Player.GetGameSetup("maxstage").AsInt), ButtonType.OK, null, null);
 				else
 				{
 					// classIndex is set only here, so a loaded save never overwrites its class.

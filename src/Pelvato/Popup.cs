@@ -9,11 +9,6 @@ public class SimplePopup : Control
 {
 	DeleGateEvent yes, no;
 
-	public static SimplePopup Make(string text, int type, DeleGateEvent yes = null, DeleGateEvent no = null)
-	{
-		return Make(text, (ButtonType)type, yes, no);
-	}
-
 	public static SimplePopup Make(string text, ButtonType type, DeleGateEvent yes = null, DeleGateEvent no = null)
 	{
 		SimplePopup p = Obj.Load<SimplePopup>("Prefabs/UI/popup");
