@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Anchor = UnityEngine.TextAnchor;
 
 namespace Pelvato{
 /// <summary>
@@ -53,7 +52,7 @@ public sealed class Text : ObjGeneric< TextMesh>
 	}
 
 
-	public override Anchor anchor {
+	public override TextAnchor anchor {
 		get { return component.anchor; }
 		set { 
 			component.anchor = value;
