@@ -261,7 +261,6 @@ public class Block : Unit {
 	}
 
 	public void SetWall(bool bLeft = true, bool bFront=true) {
-		MeshFilter meshFilter = this.GetComponent<MeshFilter>();
 		Mesh mesh = this.GetComponent<MeshFilter>().mesh;
 		SetWallUV(mesh, bLeft, bFront); 
 	}
@@ -400,7 +399,7 @@ public class Block : Unit {
 	}	
 
 	public static void SetCubeTexture(GameObject go, Texture2D texture) {
-		MeshFilter meshFilter = (MeshFilter)go.GetComponent(typeof(MeshFilter));
+		MeshFilter meshFilter = go.GetComponent<MeshFilter>();
 		Mesh mesh = null;
 		if(meshFilter!=null) {
 			mesh = go.GetComponent<MeshFilter>().mesh;
@@ -431,7 +430,7 @@ public class Block : Unit {
 				TypeTexture[(int)_type] = Resources.Load("block/"+Typename[(int)_type])as Texture2D;
 			}
 		}
-		MeshFilter meshFilter = (MeshFilter)this.GetComponent(typeof(MeshFilter));
+		MeshFilter meshFilter = this.GetComponent<MeshFilter>();
 		Mesh mesh = this.GetComponent<MeshFilter>().mesh;
 		if(_type == Type.WALL || _type == Type.SECRET) {
 			SetWallUV(mesh);

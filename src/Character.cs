@@ -267,7 +267,7 @@ public abstract class Character : Unit {
     }
 
     public void StartEffect(string str, float dur = 1.3f) {
-        ParticleSystem system = Effect.Load("Effect/effect", Vector.Set(transform.position.x, transform.position.y, transform.position.z)).component;
+        ParticleSystem system = Effect.Load("Effect/effect", transform.position).component;
         ParticleSystemRenderer PSR = system.gameObject.GetComponent<ParticleSystemRenderer>();
         Sprite sprite = Image.LoadMultiSprite("UI/ui", str);
         system.transform.parent = transform;
@@ -486,7 +486,7 @@ public abstract class Character : Unit {
         if(handpos.childCount > 0)
             Destroy(handpos.GetChild(0).gameObject);
         //갑옷같이 Material 스크립트를 사용할 경우 인위적인 스케일링이 필요하다.
-        hand =  Instantiate(Resources.Load("Prefabs/" + weapon)as GameObject) as GameObject;
+        hand =  Instantiate(Resources.Load("Prefabs/" + weapon)as GameObject);
         hand.transform.parent = handpos;
         hand.transform.position = handpos.position;
         hand.transform.rotation = handpos.rotation;

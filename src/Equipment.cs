@@ -93,7 +93,6 @@ public class Equipment : Pelvato.Control {
 			return;
 		// set text
 		attribute.text = string.Format(Res.GetString(43), Player.a.strength, Player.a.agility, Player.a.intellect, Player.a.vitality, Player.a.willpower, Player.a.level, Res.GetString(Player.className));
-		bool isNeedArrow = false;
 		// A type-11 bow adds the arrow's damage range. With no arrow in the slot, a need-arrow
 		// message replaces the damage line.
 		if (Player.a.weapon != null && Player.a.weapon.type == 11) {
@@ -104,7 +103,6 @@ public class Equipment : Pelvato.Control {
 				}
 				else {
 					status0.text = string.Format(Res.GetString(45), Res.GetString("needArrow"));
-					isNeedArrow = true;
 				}
 			}
 			else {

@@ -270,7 +270,7 @@ public class Inventory : Control
 		weightTxt = GetChild<Text>("weight");
 		CtrlButton btnTrash = GetChild<CtrlButton>("btnTrash");
 		
-		btnTrash.AddListener("OnRelease",(DeleGateEvent)delegate {
+		btnTrash.AddListener("OnRelease",delegate {
 			// A hidden tooltip means no item is selected, so a popup tells the player to choose
 			// one first.
 			if(ItemManager.a.itemInfo.bHide) {
@@ -280,12 +280,12 @@ public class Inventory : Control
 		});
 		
 		btnSort = GetChild<CtrlButton>("btnSort");
-		btnSort.AddListener("OnRelease",(DeleGateEvent)delegate {
+		btnSort.AddListener("OnRelease",delegate {
 			Sort ();
 		});
 		
 		btnUse = GetChild<CtrlButton>("btnUse");
-		btnUse.AddListener("OnRelease",(DeleGateEvent)delegate {
+		btnUse.AddListener("OnRelease",delegate {
 			if(ItemManager.a.itemInfo.bHide) {
 				SimplePopup.Make(Res.GetString(66),ButtonType.OK, null, null);
 			} else if((ItemManager.a.itemInfo.slot as ShopSlot)==null) { //Not For Buy Mode
@@ -303,7 +303,7 @@ public class Inventory : Control
 		});
 		
 		learnBtn = GetChild<CtrlButton>("btnLearn");
-		learnBtn.AddListener("OnRelease",(DeleGateEvent)delegate {
+		learnBtn.AddListener("OnRelease",delegate {
 			if(ItemManager.a.itemInfo.bHide) {
 				SimplePopup.Make(Res.GetString(26),ButtonType.OK, null, null);
 			} else if((ItemManager.a.itemInfo.slot as ShopSlot)==null) {//Not For Buy Mode

@@ -146,7 +146,7 @@ public class ItemSlot : CtrlButton
                     GameObject[] objs = GameObject.FindGameObjectsWithTag("craft");
                     for(int i=0; i<objs.Length; i++){
                         CraftSlot dest = (CraftSlot)(Obj)objs[i];
-                        if(dest.IsBound(inputevent.x, inputevent.y) && (Object)dest!=(Object)this){
+                        if(dest.IsBound(inputevent.x, inputevent.y) && dest!=this){
                             // Craft slots get a copy built from the item's fields; this slot keeps
                             // its item.
                             dest.SetItem(item.type, item.index, item.prefix, item.special);
@@ -158,7 +158,7 @@ public class ItemSlot : CtrlButton
                 GameObject[] equiptslot = GameObject.FindGameObjectsWithTag("equipt");
                 for(int i=0; i<equiptslot.Length; i++){
                     ItemSlot slot = (ItemSlot)(Obj)equiptslot[i];
-                    if(slot.IsBound(inputevent.x, inputevent.y) && (Object)slot!=(Object)this){
+                    if(slot.IsBound(inputevent.x, inputevent.y) && slot!=this){
                         if(item.bUsable){
                             SwapItem(slot);
                             if(!item)
@@ -177,7 +177,7 @@ public class ItemSlot : CtrlButton
                     GameObject[] quickobj = GameObject.FindGameObjectsWithTag("quick");
                     for(int i=0; i<quickobj.Length; i++){
                         QuickSlot quickslot = (QuickSlot)(Obj)quickobj[i];
-                        if(quickslot.IsBound(inputevent.x, inputevent.y) && (Object)quickslot!=(Object)this){
+                        if(quickslot.IsBound(inputevent.x, inputevent.y) && quickslot!=this){
                             if(item.bUsable){
                                 quickslot.SetItem(item.type, item.index, item.prefix, item.special);
                             }else{

@@ -52,13 +52,11 @@ public class Monster : Character {
 						break;
 					case "Teleport":
 						// A target carrying DefMagic is never teleported.
-						if (target.GetComponent<DefMagic>()) {
-						} else {
-						Vector3 rpos = Stage.a.RandomPos();
-						target.transform.position = rpos;
-						if (target == Player.a) {
-							Player.a.StartEffect("bling", 1.3f);
-						}
+						if (!target.GetComponent<DefMagic>()) {
+							target.transform.position = Stage.a.RandomPos();
+							if (target == Player.a) {
+								Player.a.StartEffect("bling", 1.3f);
+							}
 						}
 						break;
 					default:
@@ -302,7 +300,7 @@ public class Monster : Character {
 			Stage.a.AddItem(Stage.a.GetUIPosition(position), 2, 0.65f, -1);
 			Stage.a.AddItem(Stage.a.GetUIPosition(position), 13, 1.0f, -1);
 			// Boss gold is a random value between half of gold and gold.
-			g = Mathf.RoundToInt((float)Util.Rand((int)(gold * 1/2), gold));
+			g = Mathf.RoundToInt(Util.Rand(gold * 1/2, gold));
 		} else {
 			// Five weighted outcomes. Index 4 (weight 34) drops nothing.
 			int rand = Util.RateList(new int[]{20, 25, 32, 12, 34});
@@ -314,7 +312,7 @@ public class Monster : Character {
 				Stage.a.AddItem(Stage.a.GetUIPosition(position), 0, 0.0f, -1);
 				break;
 			case 2:
-				g = Mathf.RoundToInt((float)Util.Rand((int)(gold * 1/2), gold));
+				g = Mathf.RoundToInt(Util.Rand(gold * 1/2, gold));
 				break;
 			case 3:
 				Stage.a.AddItem(Stage.a.GetUIPosition(position), 13, 0.0f, -1);
@@ -339,7 +337,7 @@ public class Monster : Character {
 		Stage.a.tileset[(int)baseTile.x, (int)baseTile.z] &= 0x3FFFFF0F;
 
 		// Destroy is deferred to the end of the frame, so the save and boss reset below still run.
-		UnityEngine.Object.Destroy(base.gameObject);
+		Destroy(gameObject);
 
 		Player.SaveGameData();
 		Sound.Play("pop");
@@ -355,17 +353,17 @@ public class Monster : Character {
 		// has no target.
 		if (Stage.a.TimeCompress > 1.1f) {
 			if (Player.a.target == null) {
-				if (!base.bShowing) {
+				if (!bShowing) {
 					Player.a.StopWalk();
 				}
 			}
 		}
-		base.bShowing = true;
+		bShowing = true;
 	}
 
 	public override bool bTargetable {
 		get {
-			return base.bShowing;
+			return bShowing;
 		}
 	}
 

@@ -54,10 +54,10 @@ public class PlayerUI : Obj {
 		CtrlButton button = obj.AddComponent<CtrlButton> ();
 		obj.AddComponent<SpriteRenderer> ();
 		button.SetImage ("Icons/effecticon", _str);
-		button.AddListener ("OnPress", (DeleGateEvent)delegate {
+		button.AddListener ("OnPress", delegate {
 			StatusInfo.Make (Control.eventObject.name, Control.eventObject.transform.position.x , Control.eventObject.transform.position.y + 13);});
 		
-		button.AddListener ("OnOut", (DeleGateEvent)delegate {StatusInfo.Remove ();});
+		button.AddListener ("OnOut", delegate {StatusInfo.Remove ();});
 		
 		// Icons sit 16 units apart in child order; the third is at -g.hw+41.
 		button.x = -g.hw+ 9+ effectList.transform.childCount * 16;

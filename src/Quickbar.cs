@@ -187,7 +187,7 @@ public class QuickSlot : ItemSlot
 				{
 					if(QuickSlot.select == null)
 					{
-						QuickSlot.select = (Pelvato.Image.Make("Sprites/select"));
+						QuickSlot.select = Pelvato.Image.Make("Sprites/select");
 						QuickSlot.select.SetPos(x, y, z - 1);
 						this.AddChild(QuickSlot.select);
 					}

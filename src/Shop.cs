@@ -31,8 +31,7 @@ public class Shop : Control
 		for(int i = 0; i < slots.Length; i++)
 		{
 			// Only sale slots are destroyed; the shop itself is hidden, not destroyed.
-			GameObject slot = (GameObject) ((Obj) slots[i]);
-			Destroy(slot);
+			Destroy(slots[i].gameObject);
 		}
 		
 		bHide = true;
