@@ -215,7 +215,7 @@ public class Block : Unit {
 
 		// Clears flag bits in this cell's tileset entry and marks the tile seen before the object
 		// goes away.
-		Stage.a.tileset[(int)x, (int)z] &= 2147483407;
+		Stage.a.tileset[(int)x, (int)z] &= 0x7FFFFF0F;
 		Stage.a.map.SetSeenTile((int)x, (int)z, true);
 
 		Sound.Play ("crash", false);

@@ -371,7 +371,7 @@ public abstract class Character : Unit {
     public enum AttackState { CRITICAL, HIT, MISS, PARRY, ABSORB, BLOCK }
     public void ShowHitAmount(int num, AttackState _type = AttackState.HIT) {
         // Player numbers use a different colour from everyone else's.
-        uint textcolor = (this as Player) ? 16776960u : 16737894u;
+        uint textcolor = (this as Player) ? 0xFFFF00u : 0xFF6666u;
         Pelvato.Text hit = Obj.Load<Pelvato.Text>("Prefabs/itemnumberfont");
         hit.color = Util.Color(textcolor);
         hit.transform.position = Stage.a.GetUIPosition(transform.position);
