@@ -132,8 +132,8 @@ public abstract class Character : Unit {
         set { charstat["Gold"] = value; }
     }
 
-    public // 요청한 스테이터스 리턴 
-    float this[string id] {
+    // 요청한 스테이터스 리턴 
+    public float this[string id] {
         // Unlike the named properties, a missing stat reads as 0 here.
         get { return charstat.ContainsKey(id) ? charstat[id] : 0f; }
     }
@@ -291,30 +291,30 @@ public abstract class Character : Unit {
     public override bool AttackedBy(Character attacker, Projectile projectile = null) {
         // 100° or more between this unit's facing and the attacker means the blow comes from
         // outside the front arc.
-        bool aimedtome = Angle(attacker) >= 100f;
+        bool bFromBehind = Angle(attacker) >= 100f;
         AttackState _type = AttackState.HIT;
-        int attackuate = Util.Rand(1, 100);
+        int roll = Util.Rand(1, 100);
         // Stone, or a matching arrow or magic defence, absorbs before any roll. && binds tighter
         // than ||, so each projectile is paired with its own defence.
         if(GetComponent<Stone>()) {
             _type = AttackState.ABSORB;
         } else if(projectile as PrjArrow && GetComponent<DefArrow>() || projectile as PrjMagic && GetComponent<DefMagic>()) {
 			_type = AttackState.ABSORB;
-        } else if(aimedtome || bStun || bSleep) {
+        } else if(bFromBehind || bStun || bSleep) {
             if(projectile as PrjMagic) {
                 if(Util.Rate(GetBlockRate(armorRate))) {
                     _type = AttackState.ABSORB;
                 }
-            } else if(attackuate <= 1f + (attacker.criticalRate * 3f)) {
+            } else if(roll <= 1f + (attacker.criticalRate * 3f)) {
                 _type = AttackState.CRITICAL;
-            } else if(attackuate > 98 || attackuate > attacker.attackAccurate + 12f) {
+            } else if(roll > 98 || roll > attacker.attackAccurate + 12f) {
 				_type = AttackState.MISS;
             } else if(Util.Rate(GetBlockRate(armorRate))) {
                 _type = AttackState.ABSORB;
 			}
         } else {
             if(projectile as PrjMagic) {
-                if(attackuate > parryRate) {
+                if(roll > parryRate) {
                     if(Util.Dice(1, 100) <= blockRate) {
                         _type = AttackState.BLOCK;
                     } else if(Util.Rate(GetBlockRate(armorRate))) {
@@ -323,11 +323,11 @@ public abstract class Character : Unit {
                 } else {
                     _type = AttackState.PARRY;
                 }
-            } else if(attackuate <= 1f + (attacker.criticalRate * (1f - (parryRate * 0.01f)))) {
+            } else if(roll <= 1f + (attacker.criticalRate * (1f - (parryRate * 0.01f)))) {
                 _type = AttackState.CRITICAL;
-            } else if(attackuate > 96 || attackuate > attacker.attackAccurate) {
+            } else if(roll > 96 || roll > attacker.attackAccurate) {
                 _type = AttackState.MISS;
-            } else if(attackuate < attacker.attackAccurate - parryRate) {
+            } else if(roll < attacker.attackAccurate - parryRate) {
                 if(Util.Dice(1, 100) <= blockRate) {
                     _type = AttackState.BLOCK;
                 } else if(Util.Rate(GetBlockRate(armorRate))) {

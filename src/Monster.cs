@@ -36,13 +36,13 @@ public class Monster : Character {
 	/// </summary>
 	public void SetEffect( Unit target ) {
 		if (effectList != null) {
-			float[] rata = new float[effectList.Count+1];
-			rata[effectList.Count] = 100.0f;
+			float[] rates = new float[effectList.Count+1];
+			rates[effectList.Count] = 100.0f;
 			for (int i=0; i<effectList.Count; ++i) {
-				rata[i] = float.Parse(effectList[i][1]);
-				rata[effectList.Count] -= rata[i];
+				rates[i] = float.Parse(effectList[i][1]);
+				rates[effectList.Count] -= rates[i];
 			}
-			int rate = Util.RateList(rata);
+			int rate = Util.RateList(rates);
 			// rate equal to effectList.Count is the leftover slot, which means no effect on this
 			// hit.
 			if (rate < effectList.Count) {
@@ -261,7 +261,7 @@ public class Monster : Character {
 			}
 		}
 
-		int g = 0;
+		int goldDrop = 0;
 
 		// Special monsters drop only their fixed item and give no gold. Bosses and regular loot
 		// are both skipped for them.
@@ -300,7 +300,7 @@ public class Monster : Character {
 			Stage.a.AddItem(Stage.a.GetUIPosition(position), 2, 0.65f, -1);
 			Stage.a.AddItem(Stage.a.GetUIPosition(position), 13, 1.0f, -1);
 			// Boss gold is a random value between half of gold and gold.
-			g = Mathf.RoundToInt(Util.Rand(gold * 1/2, gold));
+			goldDrop = Mathf.RoundToInt(Util.Rand(gold * 1/2, gold));
 		} else {
 			// Five weighted outcomes. Index 4 (weight 34) drops nothing.
 			int rand = Util.RateList(new int[]{20, 25, 32, 12, 34});
@@ -312,7 +312,7 @@ public class Monster : Character {
 				Stage.a.AddItem(Stage.a.GetUIPosition(position), 0, 0.0f, -1);
 				break;
 			case 2:
-				g = Mathf.RoundToInt(Util.Rand(gold * 1/2, gold));
+				goldDrop = Mathf.RoundToInt(Util.Rand(gold * 1/2, gold));
 				break;
 			case 3:
 				Stage.a.AddItem(Stage.a.GetUIPosition(position), 13, 0.0f, -1);
@@ -322,14 +322,14 @@ public class Monster : Character {
 			}
 		}
 
-		if (g > 0) {
-			Player.a.gold += g;
-			Player.a.getGoldNum += g;
-			Player.a.Speak(string.Format(Res.GetString(29), g));
+		if (goldDrop > 0) {
+			Player.a.gold += goldDrop;
+			Player.a.getGoldNum += goldDrop;
+			Player.a.Speak(string.Format(Res.GetString(29), goldDrop));
 			Sound.Play("coin");
 
 			// achievement
-			GameCenter.a.AddAchievementProgress("gold", g);
+			GameCenter.a.AddAchievementProgress("gold", goldDrop);
 		}
 
 		// Clears the marker bits on the monster's spawn tile. Only bits covered by 0x3FFFFF0F
