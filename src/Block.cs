@@ -229,11 +229,9 @@ public class Block : Unit {
 		if(coll.GetComponent<Player>()) {
 			// Only NEXTSTAIR leads forward; any other trigger block leads back.
 			if(type == Type.NEXTSTAIR) {
-				if(Stage.a.EnterDungeon(true)) {
-				}
+				Stage.a.EnterDungeon(true);
 			} else {
-				if(Stage.a.EnterDungeon(false)) {
-				}
+				Stage.a.EnterDungeon(false);
 			}
 		}
 	}

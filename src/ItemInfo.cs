@@ -87,7 +87,7 @@ public class ItemInfo : Obj
 			Spell spell = (Spell)item;
 			// A scroll whose skill the player doesn't know shows as "???". Only half its mana cost
 			// is shown, rounded up: mana 7 shows as 4.
-			if(item is Scroll && Player.a.IsKnowSkill((Scroll)spell) == false) {
+			if(item is Scroll && Player.a.IsKnowSkill(spell) == false) {
 				namestr.text = "???";
 				datastr.text = Res.GetString(64) + "\n\n" +
 					Res.GetString("mana")+":"+Mathf.CeilToInt(spell.mana * 0.5f);
