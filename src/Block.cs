@@ -400,7 +400,7 @@ public class Block : Unit {
 		MeshFilter meshFilter = go.GetComponent<MeshFilter>();
 		Mesh mesh = null;
 		if(meshFilter!=null) {
-			mesh = go.GetComponent<MeshFilter>().mesh;
+			mesh = meshFilter.mesh;
 		}
 		if(mesh == null || mesh.uv.Length != 24) {
 			Debug.Log("Script needs to be attached to built-in cube");
@@ -429,7 +429,7 @@ public class Block : Unit {
 			}
 		}
 		MeshFilter meshFilter = this.GetComponent<MeshFilter>();
-		Mesh mesh = this.GetComponent<MeshFilter>().mesh;
+		Mesh mesh = meshFilter.mesh;
 		if(_type == Type.WALL || _type == Type.SECRET) {
 			SetWallUV(mesh);
 		} else if(_type == Type.FLOOR) {

@@ -6,7 +6,7 @@ public class TitleBlock : Obj {
 	
 	void SetTexture(GameObject go, bool bWall) {
 		MeshFilter mf = go.GetComponent<MeshFilter> ();
-		Mesh m = go.GetComponent<MeshFilter>().mesh;
+		Mesh m = mf.mesh;
 		if (bWall) {
 			Block.SetWallUV (m, true,true);
 		} else {
